@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class UIScript : MonoBehaviour
+{
+    public GameObject levelCompletePanel;
+    public GameObject levelFailedPanel;
+    // What a completed level earns.
+    public int levelCoins;
+    [HideInInspector]
+    public bool addCash;
+
+    void Update()
+    {
+        // Gameplay may set addCash more than once in the frame the level completes; it pays once.
+        if (addCash)
+        {
+            addCash = false;
+            FindObjectOfType<Gameplay>().coins += levelCoins;
+        }
+    }
+    public void LevelComplete()
+    {
+        levelCompletePanel.SetActive(true);
+    }
+    public void LevelFailed()
+    {
+        levelFailedPanel.SetActive(true);
+    }
+}
