@@ -120,7 +120,12 @@ namespace UnityEngine
         public Vector3 localEulerAngles
         {
             get => localRotation.eulerAngles;
-            set { rotation = parentTransform == null ? Quaternion.Euler(value) : parentTransform.worldRotation * Quaternion.Euler(value); }
+            set
+            {
+                localRotation = Quaternion.Euler(value);
+                worldRotation = parentTransform == null ? localRotation : parentTransform.worldRotation * localRotation;
+                Carry();
+            }
         }
 
         public Transform parent
@@ -140,11 +145,16 @@ namespace UnityEngine
             var inverse = parentTransform == null ? Quaternion.identity : parentTransform.worldRotation.inverse;
             localPosition = parentTransform == null ? worldPosition : inverse * (worldPosition - parentTransform.worldPosition);
             localRotation = inverse * worldRotation;
+            Carry();
+        }
+
+        void Carry()
+        {
             foreach (var child in children)
             {
                 child.worldPosition = worldPosition + worldRotation * child.localPosition;
                 child.worldRotation = worldRotation * child.localRotation;
-                child.Moved();
+                child.Carry();
             }
         }
 
