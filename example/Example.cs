@@ -119,7 +119,7 @@ public static class Example
             script.pointsToLocateDoor = new[] { ("Front", 0, 3), ("Back", 0, -3), ("Right", 2, 0), ("Left", -2, 0) }
                 .Select(p => new Points { point = Make(p.Item1, car, p.Item2, p.Item3).transform }).ToArray();
             script.characters = names.Select(n => Make(n, car, active: false)).ToArray();
-            gameplay.vehicles[v] = new Gameplay.Vehicle { VehicleNumber = v, vehiclePrefab = car };
+            gameplay.vehicles[v] = new Gameplay.Vehicle { vehiclePrefab = car };
         }
 
         // Passengers, time, and whether the road falls away before the first pickup.
