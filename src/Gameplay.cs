@@ -230,8 +230,9 @@ public class Gameplay : MonoBehaviour
 		
 		}
 
-        if (reachedDestination)
+        if (Mathf.FloorToInt(timeRemaining) > 0 && reachedDestination && (GameConfiguration.gameState == 0) && !gameoverOnce)
             {
+                gameoverOnce = true;
                 uiscript.addCash = true;
                 uiscript.LevelComplete();
             }

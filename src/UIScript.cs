@@ -11,7 +11,7 @@ public class UIScript : MonoBehaviour
 
     void Update()
     {
-        // Gameplay may set addCash more than once in the frame the level completes; it pays once.
+        // Pays levelCoins once each time Gameplay sets addCash.
         if (addCash)
         {
             addCash = false;

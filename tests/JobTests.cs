@@ -279,15 +279,21 @@ public class JobTests
     [Fact]
     public void RunningOutOfTimeFailsTheLevelOnce()
     {
-        Start(level: 1, mode: 1);
+        // The clock runs out during the last drop-off, which then ends before the reload.
+        Start(mode: 1);
+        Game.levels[0].time = 55.5f;
+        Game.LoadVehicle();
         Until(() => Game.uiscript.levelFailedPanel.activeSelf);
         Tick();
         Assert.Equal("0", Game.timer.text);
         Assert.True(Variables.stopNumber < 4);
         Game.uiscript.levelFailedPanel.SetActive(false);
-        Run(1.5f);
+        Until(() => Gameplay.taxiState == 7, 2.9f);
+        Run(0.1f);
+        Assert.Equal(1, Example.builds);
         Assert.False(Game.uiscript.levelFailedPanel.activeSelf);
         Assert.False(Game.uiscript.levelCompletePanel.activeSelf);
+        Assert.Equal(0, Game.coins);
     }
 
     [Fact]
