@@ -94,9 +94,11 @@ public class Passenger : MonoBehaviour
             //Check if the closest point is the left point
             if (myList[0].point.gameObject.name == "Left")
             {
-                // From here on, the nearest point is no longer re-sorted or walked to.
+                // From here on, the nearest point is no longer re-sorted or walked to, and the
+                // boarding timer is started only on the first of these frames.
+                if (shouldTraverseMorePoints)
+                    StartCoroutine(FindObjectOfType<Car>().AnimationFinished());
                 shouldTraverseMorePoints = false;
-                StartCoroutine(FindObjectOfType<Car>().AnimationFinished());
 
                 if (!vehicle)
                 {
