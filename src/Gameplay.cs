@@ -136,7 +136,7 @@ public class Gameplay : MonoBehaviour
   
 				if(Variables.passengerNumber > 0 )
 				{
-		    		levels[GameConfiguration.levelSelected].pickingPos[Variables.passengerNumber - 1].SetActive(false);
+		    		levels[GameConfiguration.levelSelected].pickingPos[Variables.passengerNumber].SetActive(false);
 				}else
 				{
 		  			levels[GameConfiguration.levelSelected].pickingPos[Variables.passengerNumber].SetActive(false);
