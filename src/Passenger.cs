@@ -11,7 +11,7 @@ public class Passenger : MonoBehaviour
     [HideInInspector]
     public bool shouldStartAnimating;
     Car carScript;
-    List<Points> myList;
+    List<Points> targetPoints;
     Transform door;
     GameObject vehicle;
     void Start()
@@ -55,13 +55,13 @@ public class Passenger : MonoBehaviour
     //This function calculates which door the character should walk to by calculating the distance to the doors
     private void shortestPathCalculator()
     {
-        if (myList != null)
+        if (targetPoints != null)
         {
             //Based on the characters distance to the doors it moves it to the closest door
             if (shouldTraverseMorePoints)
             {       
                 //movement
-                carScript = FindObjectOfType<Car>().GetComponent<Car>();
+                carScript = FindObjectOfType<Car>();
 
                 //Take the distance from door to player
                 foreach (Points pointsInList in carScript.pointsToLocateDoor)
@@ -71,16 +71,16 @@ public class Passenger : MonoBehaviour
                     pointsInList.distanceFromCharacter = Mathf.Abs(Vector3.Distance(pointsInList.point.position, transform.position));
                 }
                 //LINQ type method OrderBy sorts a collection in ascending order
-                myList = myList.OrderBy(list => list.distanceFromCharacter).ToList();
+                targetPoints = targetPoints.OrderBy(p => p.distanceFromCharacter).ToList();
 
                 //Turn towards the closest point and move towards it
-                transform.LookAt(myList[0].point);
+                transform.LookAt(targetPoints[0].point);
                 // The speed is 1.5 units per second. At 60 fps that is 0.025 units per frame.
-                transform.position = Vector3.MoveTowards(transform.position, myList[0].point.position, Time.deltaTime * 1.5f);
+                transform.position = Vector3.MoveTowards(transform.position, targetPoints[0].point.position, Time.deltaTime * 1.5f);
             }
 
             //Walk until the closest point is reached, then mark it as reached
-            if (!transform.position.Equals(myList[0].point.position))
+            if (!transform.position.Equals(targetPoints[0].point.position))
             {
                 animations.CrossFade("Walk");
             }
@@ -88,11 +88,11 @@ public class Passenger : MonoBehaviour
             {
                 // This relies on exact equality. MoveTowards lands exactly on the target once the
                 // remaining distance is below one step.
-                myList[0].isTrue = true;
+                targetPoints[0].isTrue = true;
             }
 
             //Check if the closest point is the left point
-            if (myList[0].point.gameObject.name == "Left")
+            if (targetPoints[0].point.gameObject.name == "Left")
             {
                 // From here on, the nearest point is no longer re-sorted or walked to, and the
                 // boarding timer is started only on the first of these frames.
@@ -140,21 +140,21 @@ public class Passenger : MonoBehaviour
             }
             // Dropping a reached point makes the next-nearest point the target on the following
             // sort.
-            if (myList[0].isTrue) // if true remove the 1st point from the list as it will be the closest one
+            if (targetPoints[0].isTrue) // if true remove the 1st point from the list as it will be the closest one
             {
-                myList.RemoveAt(0); //remove the target from the list so that it sets the next target which is closest.
+                targetPoints.RemoveAt(0); //remove the target from the list so that it sets the next target which is closest.
             }         
         }
         else
         {
             // The 4 is only an initial capacity. The list grows if the car has more points.
-            myList = new List<Points>(4); // New Target list
+            targetPoints = new List<Points>(4); // New Target list
 
             // These are the same Points objects as the car's, so distances written to them are
             // shared.
             for (int i = 0; i < carScript.pointsToLocateDoor.Length; i++)
             {    //Add every point used to locate the doors
-                myList.Add(carScript.pointsToLocateDoor[i]);
+                targetPoints.Add(carScript.pointsToLocateDoor[i]);
             }
         }
     }
