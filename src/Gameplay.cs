@@ -85,8 +85,7 @@ public class Gameplay : MonoBehaviour
 				}
 
 
-			RCC_Camera rcc_Camera = mainCamera.GetComponent<RCC_Camera> ();
-			rcc_Camera.SetPlayerCar (GameObject.FindGameObjectWithTag ("Vehicle"));
+			mainCamera.GetComponent<RCC_Camera> ().SetPlayerCar (GameObject.FindGameObjectWithTag ("Vehicle"));
 
 		if(GameConfiguration.gameMode == 1)
 		{

@@ -82,8 +82,7 @@ public class Parking : MonoBehaviour
     private IEnumerator Delay(){
 
 		yield return new WaitForSeconds (1);
-		GameObject ch =	FindObjectOfType<Car> ().exitingCharacter;
-		ch.SetActive (true);
+		FindObjectOfType<Car> ().exitingCharacter.SetActive (true);
 		FindObjectOfType<Car> ().myCamera.SetActive(true);
 		FindObjectOfType<Car> ().mainCamera.SetActive(false);
 	}
