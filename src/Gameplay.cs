@@ -56,9 +56,7 @@ public class Gameplay : MonoBehaviour
 	public void LaunchLevel()
 	{
 
-		// Levels at index 10 or above are not launched. This limit does not use
-		// GameConfiguration.totalLevels.
-		if(GameConfiguration.levelSelected < 10){
+		if(GameConfiguration.levelSelected < GameConfiguration.totalLevels){
 		Variables.stopNumber =0;
 		Variables.passengerNumber =0;
 		Rigidbody c_Rigidbody = vehicleTransform.gameObject.GetComponent<Rigidbody>();
