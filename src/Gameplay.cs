@@ -32,7 +32,7 @@ public class Gameplay : MonoBehaviour
 	/// Stored as an int. The values follow TaxiState order: 0 GoingToPick, 4 ReachedDestination, 5
 	/// ReachedNowPicking, 7 Finish. Parking writes 4 and 5.
 	/// </summary>
-	public static int taxiState = 0;
+	public static int taxiState = (int)TaxiState.GoingToPick;
 
 	public GameObject UI;
 	public GameObject RCCCanvas;
@@ -66,7 +66,7 @@ public class Gameplay : MonoBehaviour
         GameConfiguration.gameState = 0;
 		reachedDestination = false;
         timeRemaining = levels[GameConfiguration.levelSelected].time;
-        taxiState = 0;
+        taxiState = (int)TaxiState.GoingToPick;
         timeForLevel = 0;
 	
 		if(!levels[GameConfiguration.levelSelected].isUnlocked)
@@ -92,7 +92,7 @@ public class Gameplay : MonoBehaviour
 			timer.enabled = true;
 			// Since taxiState was just set to 0, a level time of 0 or less fails at once in timed
 			// mode.
-			if (timeRemaining <= 0 && taxiState != 4) 
+			if (timeRemaining <= 0 && taxiState != (int)TaxiState.ReachedDestination) 
 			{
 						GameConfiguration.gameState= 1;
 		    }
@@ -186,41 +186,41 @@ public class Gameplay : MonoBehaviour
 	if (GameConfiguration.gameState != 1 && vehicleTransform != null) 
 		{
 			switch (taxiState) {
-			case 0:
+			case (int)TaxiState.GoingToPick:
 				// States 1 and 2 each last one frame, so reaching within 15 units of the pickup
 				// leads to state 3 two frames later. The clock only runs in states 0 and 3.
 				if (Mathf.Abs (Vector3.Distance (vehicleTransform.position, levels [GameConfiguration.levelSelected].pickingPos [Variables.passengerNumber].transform.position)) < 15) {
-					taxiState = 1;
+					taxiState = (int)TaxiState.ReachedToCivilian;
 				}
 				if (GameConfiguration.gameMode == 1) {
                                     timeRemaining -= Time.deltaTime;
 				}
 				break;
-			case 1:
-				taxiState = 2;
+			case (int)TaxiState.ReachedToCivilian:
+				taxiState = (int)TaxiState.CivilianSeated;
 
 				break;
-			case 2:
-				taxiState = 3;
+			case (int)TaxiState.CivilianSeated:
+				taxiState = (int)TaxiState.GoingToDrop;
 				break;
-			case 3:
+			case (int)TaxiState.GoingToDrop:
 				if (GameConfiguration.gameMode == 1) {
                                     timeRemaining -= Time.deltaTime;
 				}
 				break;
 			// Parking sets 4 after the final drop-off. reachedDestination is true for one frame,
 			// and state 7 clears it on the next.
-			case 4:
+			case (int)TaxiState.ReachedDestination:
 				reachedDestination = true;
-				taxiState = 7;
+				taxiState = (int)TaxiState.Finish;
 
 				break;
-			case 5:
-				taxiState = 0;
+			case (int)TaxiState.ReachedNowPicking:
+				taxiState = (int)TaxiState.GoingToPick;
 				LoadNextBusStop ();
 				FindObjectOfType<Car> ().GetComponent<Rigidbody> ().isKinematic = false;
 				break;
-			case 7:
+			case (int)TaxiState.Finish:
 				reachedDestination = false;
 				break;
 			}

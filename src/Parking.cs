@@ -98,13 +98,13 @@ public class Parking : MonoBehaviour
 		Variables.stopNumber++;
 		Variables.passengerNumber++;
 		if (Variables.stopNumber <FindObjectOfType<Gameplay>().levels[GameConfiguration.levelSelected].cameras.Length) {
-			Gameplay.taxiState = 5;
+			Gameplay.taxiState = (int)Gameplay.TaxiState.ReachedNowPicking;
 			FindObjectOfType<Car> ().passengerSeated = false;
 			for (int i = 0; i < FindObjectOfType<Car>().characters.Length; i++) {
 					FindObjectOfType<Car> ().characters [i].SetActive (false);
 			}	
 		} else {
-			Gameplay.taxiState = 4;
+			Gameplay.taxiState = (int)Gameplay.TaxiState.ReachedDestination;
 		}
 		RCCCanvas.SetActive (true);
 		FindObjectOfType<Car> ().myCamera.SetActive(false);
