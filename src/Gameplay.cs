@@ -131,13 +131,7 @@ public class Gameplay : MonoBehaviour
 			else
 			{ //droping
   
-				if(Variables.passengerNumber > 0 )
-				{
-		    		levels[GameConfiguration.levelSelected].pickingPos[Variables.passengerNumber].SetActive(false);
-				}else
-				{
-		  			levels[GameConfiguration.levelSelected].pickingPos[Variables.passengerNumber].SetActive(false);
-				}
+				levels[GameConfiguration.levelSelected].pickingPos[Variables.passengerNumber].SetActive(false);
 				levels[GameConfiguration.levelSelected].dropingPos[Variables.passengerNumber].SetActive(true);
 				levels[GameConfiguration.levelSelected].parkingMarker[Variables.stopNumber].SetActive(true);
 			  
@@ -227,12 +221,6 @@ public class Gameplay : MonoBehaviour
 		
 		}
 
-        if (Mathf.FloorToInt(timeRemaining) > 0 && reachedDestination && (GameConfiguration.gameState == 0) && !gameoverOnce)
-            {
-                gameoverOnce = true;
-                uiscript.addCash = true;
-                uiscript.LevelComplete();
-            }
 			if (GameConfiguration.gameState == 1 && !gameoverOnce )
 			{
 				gameoverOnce = true;
