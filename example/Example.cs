@@ -1,4 +1,4 @@
-// The start: plays Unity's part for one level, as the scene, the menus' start button, the door
+// Plays Unity's part for one level, as the scene, the menus' start button, the door
 // clip's event and the player at the wheel would. No game rule lives here: src/ computes them.
 using System;
 using System.Globalization;

@@ -1,5 +1,5 @@
-// One test a job of ../shared/JOBS.md, then the rules they rest on. Each test builds the scene with
-// the example's builder, presses the start as it does and runs frames through the engine's loop.
+// One test for each of the game's jobs, then the rules they rest on. Each test builds the scene with
+// the example's builder, presses the start button as it does and runs frames through the engine's loop.
 using System;
 using System.Reflection;
 using UnityEngine;
